@@ -7,6 +7,7 @@ using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Example
@@ -81,11 +82,12 @@ namespace Example
             UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == name)?.gameObject
             ?? throw new ArgumentException($"No active object {name}");
 
-        /// A line per active object, or one object with each component's public state.
+        /// The scene and a line per active object, or one object with each component's public state.
         private static void Show(string name)
         {
             if (name == "")
             {
+                Console.WriteLine($"Scene {SceneManager.GetActiveScene().buildIndex}");
                 foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
                 {
                     var anchors = t is RectTransform r ? $" anchors {r.anchorMin}..{r.anchorMax}" : "";
