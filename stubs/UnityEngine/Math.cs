@@ -75,7 +75,6 @@ namespace UnityEngine
 
         public Vector3 min { get; set; }
         public Vector3 max { get; set; }
-        public Vector3 center => (min + max) * 0.5f;
 
         public bool Contains(Vector3 p) =>
             p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
