@@ -215,6 +215,9 @@ namespace Tests
             Assert.Equal(4f, Timeline.CurrentTime);
             Run("frames 1");
             Assert.Equal(4f, Find<Slider>("Timeline").value);
+            Find<Slider>("Timeline").value = 2f;
+            Run("key Space", "frames 2");
+            Assert.Equal(0f, Find<Slider>("Timeline").value);
         }
 
         [Fact]
@@ -255,6 +258,9 @@ namespace Tests
             Run("frames 35");
             Assert.Equal(-2.6f, Position("Player").x, 3);
             Assert.Equal(-2f, Position("Player").y);
+            Find<Transform>("Ground").position = new Vector3(0f, -20f, 0f);
+            Run("frames 5");
+            Assert.True(Position("Player").y < -2f);
         }
 
         [Fact]

@@ -136,6 +136,9 @@ namespace Tests
             Run("frames 40");
             Assert.Equal(x, box.transform.position.x);
             Assert.Equal(4.5f, x, 1);
+
+            Run("key Space", "frames 1", "drag BoxClip 60", "slide Timeline 0.5", "frames 1");
+            Assert.Equal(new Vector3(6f, 3f, 0f), box.transform.position);
         }
 
         [Fact]

@@ -8,6 +8,7 @@ namespace Timeline
         public float jumpStartTime;
 
         private bool _isJumping;
+        private bool _hasLanded;
         protected override void OnUpdate(float currentTime)
         {
             if (currentTime > jumpStartTime && !_isJumping)
@@ -16,6 +17,7 @@ namespace Timeline
                 onGround = false;
                 fallStartTime = -1f;
             }
+            _hasLanded |= _isJumping && onGround;
             
             if (!onGround && Mathf.Approximately(fallStartTime, -1f))
             {
@@ -30,7 +32,7 @@ namespace Timeline
                 fallTime = Mathf.Max(0f, fallTime);
             }
             
-            float yPos = fallStartY + 0.5f * Gravity * fallTime * fallTime + jumpSpeed * Mathf.Max(0f, currentTime - jumpStartTime);
+            float yPos = fallStartY + 0.5f * Gravity * fallTime * fallTime + (_hasLanded ? 0f : jumpSpeed * Mathf.Max(0f, currentTime - jumpStartTime));
             yPos = Mathf.Max(yPos, groundY);
             yPos = onGround ? groundY : yPos;
             
@@ -44,6 +46,7 @@ namespace Timeline
         {
             base.OnReset();
             _isJumping = false;
+            _hasLanded = false;
         }
     }
 }

@@ -83,6 +83,7 @@ namespace Timeline
                 if (currentTime < startTime)
                 {
                     transform.position = initialPosition;
+                    return;
                 }
                 else if (currentTime < freezeTime.x)
                 {

@@ -44,6 +44,7 @@ namespace Timeline
 
         private void Update()
         {
+            _isDragging &= Input.GetMouseButton(0);
             if (_isDragging) return;
             _slider.SetValueWithoutNotify(TimelineManager.Instance.CurrentTime);
         }
