@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// One test a job of ../shared/jobs.md.
+    /// One test a job of the game: what a player does and sees.
     public class JobTests : GameTest
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// The rules and branches the jobs rest on, by part.
+    /// The rules and branches the jobs rest on, by namespace.
     public class RuleTests : GameTest
     {
         [Fact]
