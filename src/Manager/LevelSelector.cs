@@ -1,13 +1,10 @@
 using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
 using UnityEngine.SceneManagement;
 
 namespace Manager
 {
-    using UnityEngine;
-    using UnityEngine.UI;
-    using TMPro;
-    using UnityEngine.SceneManagement;
-
     public class LevelSelector : MonoBehaviour
     {
         public int levelCount = 5;
