@@ -51,7 +51,7 @@ namespace Mask
                     if (!playableObject) continue;
                     
                     playableObject.isCoveredUI = true;
-                    playableObject.freezeTime = new Vector2(coveredTimeRange.x, coveredTimeRange.y);
+                    playableObject.freezeTime = coveredTimeRange;
                     Debug.Log($"Object {playableObject.name} is frozen from {playableObject.freezeTime.x} to {playableObject.freezeTime.y}");
 
                 }
@@ -78,7 +78,7 @@ namespace Mask
                     if (!playableObject) continue;
 
                     playableObject.isCoveredUI = true;
-                    playableObject.freezeTime = new Vector2(coveredTimeRange.x, coveredTimeRange.y);
+                    playableObject.freezeTime = coveredTimeRange;
                     Debug.Log($"Object {playableObject.name} is frozen from {playableObject.freezeTime.x} to {playableObject.freezeTime.y}");
                 }
             }
@@ -172,10 +172,8 @@ namespace Mask
         {
             Bounds maskBounds = _collider.bounds;
             Bounds worldBounds = new();
-            var min = other.TransformPoint(other.rect.min);
-            var max = other.TransformPoint(other.rect.max);
-            worldBounds.min = min;
-            worldBounds.max = max;
+            worldBounds.min = other.TransformPoint(other.rect.min);
+            worldBounds.max = other.TransformPoint(other.rect.max);
             
             return maskBounds.Contains(new Vector3(worldBounds.min.x, worldBounds.min.y, 0)) &&
                    maskBounds.Contains(new Vector3(worldBounds.max.x, worldBounds.max.y, 0));
@@ -185,10 +183,8 @@ namespace Mask
         {
             Bounds maskBounds = _collider.bounds;
             Bounds worldBounds = new();
-            var min = other.TransformPoint(other.rect.min);
-            var max = other.TransformPoint(other.rect.max);
-            worldBounds.min = min;
-            worldBounds.max = max;
+            worldBounds.min = other.TransformPoint(other.rect.min);
+            worldBounds.max = other.TransformPoint(other.rect.max);
             
             var clipBounds = new Bounds
             {
