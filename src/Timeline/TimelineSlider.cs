@@ -54,10 +54,10 @@ namespace Timeline
             _isDragging = true;
             TimelineManager.Instance.Pause();
             
-            float blockTime = TimelineManager.Instance.maxTime - this.blockTime;
-            if (value > blockTime)
+            float latestTime = TimelineManager.Instance.maxTime - blockTime;
+            if (value > latestTime)
             {
-                value = blockTime;
+                value = latestTime;
             }
             TimelineManager.Instance.CurrentTime = value;
         }
