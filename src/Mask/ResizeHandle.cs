@@ -47,7 +47,7 @@ namespace Mask
         {
             if (!_dragging) return;
             
-            Timeline.TimelineManager.Instance.Pause();
+            TimelineManager.Instance.Pause();
             DraggingManager.Instance.SetCanDragClip(false);
             
             var delta = Input.mousePosition - _startMouse;
